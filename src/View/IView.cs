@@ -1,0 +1,7 @@
+namespace Informatik3.View
+{
+    interface IView
+    {
+        void repaint();
+    }
+}
