@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Informatik3.Model.Element;
 using Informatik3.Model;
-using Informatik3.Model.Map;
 
 namespace Informatik3.DataHandling
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+public enum EMapcell { WALKABLE, WALL, FOREST, WATER, HUNTABLE }
+
 namespace Informatik3.Model.Element
 {
     /// <summary>
@@ -147,6 +149,11 @@ namespace Informatik3.Model.Element
         public int getYPosition()
         {
             return y;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
         }
 
         /// <summary>
