@@ -245,10 +245,10 @@ namespace Informatik3
             {
                 switch (type)
                 {
-                    case "SKYRMISH":
+                    case "SKIRMISH":
                         connector.SendCmdToSRV("ask:chal:skirm:" + id);
                         break;
-                    case "DRAGONFIGHT":
+                    case "DRAGON":
                         connector.SendCmdToSRV("ask:chal:dragon:" + id);
                         break;
                     case "STAGHUNT":

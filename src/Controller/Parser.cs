@@ -298,6 +298,7 @@ namespace Informatik3.Controller
                     Result result = new Result(round, delay, running, one, two);
 
                     backend.StoreResult(result);
+                    client.PaintGUI();
                 }
                 catch (Exception resultException)
                 {
@@ -841,6 +842,7 @@ namespace Informatik3.Controller
 
                     ChatMessage cm = new ChatMessage(srcid, src, txt);
                     backend.AddChatMessage(cm);
+                    client.sendChatMessageToGUI();
 
                 }
                 catch (Exception messageException)
@@ -972,6 +974,7 @@ namespace Informatik3.Controller
                     Player player = ParsePlayer(msg);
                     backend.RemovePlayer(player);
                 }
+                client.PaintGUI();
 
 
             }
