@@ -242,7 +242,7 @@ namespace Informatik3.View
 
         private void mapBox_MouseClick(object sender, MouseEventArgs e)
         {
-            ActiveControl = null;
+            infoList.Focus();
             int size = cellSize();
             if (size > 0 && e.X / size < mapWidth && e.Y / size < mapHeight)
             {
