@@ -17,8 +17,8 @@ namespace Informatik3.View
     {
         private readonly IBackend backend;
         private readonly Client client;
-        private MapcellMesh[] cellMeshes = new MapcellMesh[0];
-        private EntityMesh[] entityMeshes = new EntityMesh[0];
+        internal MapcellMesh[] cellMeshes = new MapcellMesh[0];
+        internal EntityMesh[] entityMeshes = new EntityMesh[0];
         private int mapWidth;
         private int mapHeight;
         internal PictureBox mapBox = new PictureBox { Dock = DockStyle.Fill, SizeMode = PictureBoxSizeMode.StretchImage, Image = Properties.Resources.ladescreen };
@@ -65,6 +65,7 @@ namespace Informatik3.View
             KeyDown += DefaultGui_KeyDown;
             mapBox.Paint += mapBox_Paint;
             mapBox.MouseClick += mapBox_MouseClick;
+            ActiveControl = infoList;
             CreateHandle();
         }
 
@@ -217,7 +218,7 @@ namespace Informatik3.View
             return mapWidth == 0 ? 0 : Math.Max(1, Math.Min(mapBox.Width / mapWidth, mapBox.Height / mapHeight));
         }
 
-        private void sendChatInput()
+        internal void sendChatInput()
         {
             if (chatInput.Text.Trim().Length > 0)
             {
@@ -226,7 +227,7 @@ namespace Informatik3.View
             chatInput.Clear();
         }
 
-        private void DefaultGui_KeyDown(object sender, KeyEventArgs e)
+        internal void DefaultGui_KeyDown(object sender, KeyEventArgs e)
         {
             if (chatInput.Focused)
             {
