@@ -158,6 +158,7 @@ namespace Informatik3.Controller
                 {
                     msgType = EParseMsg.PLAYER;
                     ParsePlayer(msg);
+                    client.PaintGUI();
                 }
                 else if (msg.StartsWith("begin:yourid"))
                 { 
@@ -604,8 +605,11 @@ namespace Informatik3.Controller
 				}
 
 				if(players.Count > 0 && msgType.Equals (EParseMsg.PLAYERS))
+				{
 					// Only store players if they are not initial.
 					backend.StorePlayers(players);
+					client.PaintGUI();
+				}
             }            
             else
             {
@@ -1106,6 +1110,7 @@ namespace Informatik3.Controller
                 {
                     long time = Int64.Parse(msg);
                     backend.ServerTime = time;
+                    client.PaintGUI();
 
                 }
                 catch (Exception timeException)
@@ -1140,6 +1145,7 @@ namespace Informatik3.Controller
                 {
                     int online = Int32.Parse(msg);
                     backend.PlayersOnline = online;
+                    client.PaintGUI();
 
                 }
                 catch (Exception onlineException)

@@ -199,16 +199,20 @@ namespace Informatik3.Tests
             using (ClientHarness h = new ClientHarness())
             {
                 h.Load(FakeServer.Map(Map3x3), FakeServer.Player(7, 0, 0), FakeServer.Player(8, 1, 2), FakeServer.Dragon(9, 2, 2));
-                h.Server.Send("begin:time", "123456", "end:time");
-                h.Server.Send("begin:online", "3", "end:online");
                 h.Server.Send("begin:server", "ver:1", "end:server");
                 h.Server.Send("ans:unknown:foo");
-                h.Server.Send(FakeServer.Wrap("players", FakeServer.Player(10, 2, 0), FakeServer.Player(11, 2, 1)));
-                h.Server.Send(FakeServer.Player(12, 0, 2));
                 h.Server.Send(FakeServer.Wrap("upd", FakeServer.Dragon(9, 2, 1)));
                 h.Server.Send(FakeServer.Wrap("upd", FakeServer.Cell(1, 0, "WALKABLE")));
                 h.Server.Send(FakeServer.Wrap("del", FakeServer.Player(8, 1, 2)));
                 h.WaitFor(() => !h.Gui.entityMeshes.Any(e => e.ObjectId == 8));
+                h.Server.Send(FakeServer.Wrap("players", FakeServer.Player(10, 2, 0), FakeServer.Player(11, 2, 1)));
+                h.WaitFor(() => h.Gui.entityMeshes.Any(e => e.ObjectId == 11));
+                h.Server.Send(FakeServer.Player(12, 0, 2));
+                h.WaitFor(() => h.Gui.entityMeshes.Any(e => e.ObjectId == 12));
+                h.Server.Send("begin:online", "3", "end:online");
+                h.WaitFor(() => h.Gui.infoList.Items.Cast<string>().Contains("Online: 3"));
+                h.Server.Send("begin:time", "123456", "end:time");
+                h.WaitFor(() => h.Gui.infoList.Items.Cast<string>().Contains("Server time: 123456"));
 
                 Assert.Equal(123456, h.Backend.ServerTime);
                 Assert.Equal(3, h.Backend.PlayersOnline);
@@ -216,7 +220,6 @@ namespace Informatik3.Tests
                 Assert.Equal(1, h.Backend.GetDragons().Single().getYPosition());
                 Assert.True(h.Backend.GetMap().tiles[0][1].isWalkable());
                 Assert.Contains(h.Ui(() => h.Gui.entityMeshes.ToArray()), e => e.ObjectId == 9 && e.YPosition == 1);
-                Assert.Contains("Online: 3", h.Ui(() => h.Gui.infoList.Items.Cast<string>().ToArray()));
             }
         }
     }
