@@ -15,6 +15,8 @@ namespace Informatik3.View
     /// </summary>
     public class DefaultGui : Form
     {
+        // the own player's colour, drawn last and smaller so that it stays visible on a shared cell
+        private static readonly Color ownColor = Color.Gold;
         private readonly IBackend backend;
         private readonly Client client;
         internal MapcellMesh[] cellMeshes = new MapcellMesh[0];
@@ -88,8 +90,7 @@ namespace Informatik3.View
                 mapHeight = map.Height;
                 cellMeshes = cells.Select(c => new MapcellMesh(new Mesh(), material(cellColor(c)), c.getXPosition(), c.getYPosition())).ToArray();
                 entityMeshes = dragons.Select(d => new EntityMesh(new Mesh(), material(Color.OrangeRed), d.getXPosition(), d.getYPosition(), d.Id))
-                    .Concat(players.Where(p => p.Id != backend.OwnID).Select(p => new EntityMesh(new Mesh(), material(Color.Purple), p.getXPosition(), p.getYPosition(), p.Id)))
-                    .Concat(players.Where(p => p.Id == backend.OwnID).Select(p => new EntityMesh(new Mesh(), material(Color.Gold), p.getXPosition(), p.getYPosition(), p.Id)))
+                    .Concat(players.OrderBy(p => p.Id == backend.OwnID).Select(p => new EntityMesh(new Mesh(), material(p.Id == backend.OwnID ? ownColor : Color.Purple), p.getXPosition(), p.getYPosition(), p.Id)))
                     .ToArray();
 
                 List<string> info = new List<string> { "Online: " + backend.PlayersOnline, "Server time: " + backend.ServerTime, "Players:" };
@@ -264,7 +265,7 @@ namespace Informatik3.View
             }
             foreach (EntityMesh entity in entityMeshes)
             {
-                int inset = entity.Material.Diffuse == Color.Gold ? size / 4 : size / 8;
+                int inset = entity.Material.Diffuse == ownColor ? size / 4 : size / 8;
                 using (Brush brush = new SolidBrush(entity.Material.Diffuse))
                 {
                     e.Graphics.FillEllipse(brush, entity.XPosition * size + inset, entity.YPosition * size + inset, size - 2 * inset, size - 2 * inset);
