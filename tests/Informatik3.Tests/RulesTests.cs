@@ -38,6 +38,7 @@ namespace Informatik3.Tests
             Assert.Equal(7, path.Length);
             Assert.Equal(Cell(1, 1), path[0]);
             Assert.Equal(Cell(4, 0), path[6]);
+            Assert.Contains(Cell(4, 0), new HashSet<IMapcell>(path));
             for (int i = 1; i < path.Length; i++)
             {
                 Assert.Equal(1, Math.Abs(path[i].getXPosition() - path[i - 1].getXPosition()) + Math.Abs(path[i].getYPosition() - path[i - 1].getYPosition()));

@@ -153,7 +153,7 @@ namespace Informatik3.Model.Element
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return x * 31 + y;
         }
 
         /// <summary>
