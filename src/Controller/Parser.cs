@@ -78,7 +78,15 @@ namespace Informatik3.Controller
                 if (message != null)
                 {
                     msgType = EParseMsg.NONE;  // Reset message type before parsing.
-                    ParseServermes(message);
+                    try
+                    {
+                        ParseServermes(message);
+                    }
+                    catch (Exception parseException)
+                    {
+                        // Skip the invalid message and go on with the next one.
+                        Console.WriteLine(parseException.Message);
+                    }
                 }
 
                 else
@@ -1219,7 +1227,7 @@ namespace Informatik3.Controller
         {
             System.Collections.Generic.List<EMapcell> property = null;
 
-            string pattern = @"((WALKABLE|WALL|FOREST|WATER|HUNTABLE){1,3})";
+            string pattern = @"((WALKABLE|WALL|FOREST|WATER|HUNTABLE){0,3})";
 
             if (new Regex(pattern).IsMatch(msg))
             {

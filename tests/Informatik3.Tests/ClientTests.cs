@@ -203,6 +203,8 @@ namespace Informatik3.Tests
                 h.Server.Send("ans:unknown:foo");
                 h.Server.Send(FakeServer.Wrap("upd", FakeServer.Dragon(9, 2, 1)));
                 h.Server.Send(FakeServer.Wrap("upd", FakeServer.Cell(1, 0, "WALKABLE")));
+                h.Server.Send("begin:foo");
+                h.Server.Send(FakeServer.Wrap("upd", FakeServer.Cell(2, 0)));
                 h.Server.Send(FakeServer.Wrap("del", FakeServer.Player(8, 1, 2)));
                 h.WaitFor(() => !h.Gui.entityMeshes.Any(e => e.ObjectId == 8));
                 h.Server.Send(FakeServer.Wrap("players", FakeServer.Player(10, 2, 0), FakeServer.Player(11, 2, 1)));
@@ -219,6 +221,7 @@ namespace Informatik3.Tests
                 Assert.Equal(new[] { 7, 10, 11, 12 }, h.Backend.GetPlayers().Select(p => p.Id));
                 Assert.Equal(1, h.Backend.GetDragons().Single().getYPosition());
                 Assert.True(h.Backend.GetMap().tiles[0][1].isWalkable());
+                Assert.False(h.Backend.GetMap().tiles[0][2].isWalkable());
                 Assert.Contains(h.Ui(() => h.Gui.entityMeshes.ToArray()), e => e.ObjectId == 9 && e.YPosition == 1);
             }
         }

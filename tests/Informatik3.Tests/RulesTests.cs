@@ -48,23 +48,40 @@ namespace Informatik3.Tests
             Assert.Null(PathfindingDLL.FindPath(Cell(1, 0), Cell(7, 0), map));
         }
 
-        private static void Parse(params string[] frames)
+        /// <summary>Parses the frames and returns what the parser wrote to the console.</summary>
+        private static string Parse(Backend backend, params string[] frames)
         {
             MsgBuffer buffer = new MsgBuffer(20);
             foreach (string frame in frames) buffer.Append(frame);
-            Parser parser = new Parser(new Backend(), buffer, null);
+            Parser parser = new Parser(backend, buffer, null);
             System.Threading.Thread stopper = new System.Threading.Thread(() => { System.Threading.Thread.Sleep(200); parser.StopWorking = true; });
-            stopper.Start();
-            parser.StartParsing();
+            System.IO.TextWriter console = Console.Out;
+            System.IO.StringWriter output = new System.IO.StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                stopper.Start();
+                parser.StartParsing();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
         }
 
         [Fact]
-        public void ParserRefusesUnknownIncompleteAndMalformedMessages()
+        public void ParserRefusesUnknownIncompleteAndMalformedMessagesAndGoesOn()
         {
-            Assert.Contains("no valid content", Assert.Throws<Exception>(() => Parse("begin:1\r\nbegin:foo\r\nend:1\r\n")).Message);
-            Assert.Contains("incomplete", Assert.Throws<Exception>(() => Parse("begin:1\r\nans:ok\r\nend:2\r\n")).Message);
-            Assert.Contains("time message", Assert.Throws<Exception>(() => Parse("begin:1\r\nbegin:time\r\nsoon\r\nend:time\r\nend:1\r\n")).Message);
-            Assert.Contains("Player message", Assert.Throws<Exception>(() => Parse("begin:1\r\nbegin:player\r\nid:x\r\nend:player\r\nend:1\r\n")).Message);
+            Backend backend = new Backend();
+            string output = Parse(backend, "begin:1\r\nbegin:foo\r\nend:1\r\n", "begin:1\r\nans:ok\r\nend:2\r\n",
+                "begin:1\r\nbegin:time\r\nsoon\r\nend:time\r\nend:1\r\n", "begin:1\r\nbegin:player\r\nid:x\r\nend:player\r\nend:1\r\n",
+                "begin:2\r\nbegin:yourid\r\n5\r\nend:yourid\r\nend:2\r\n");
+            Assert.Contains("no valid content", output);
+            Assert.Contains("incomplete", output);
+            Assert.Contains("time message", output);
+            Assert.Contains("Player message", output);
+            Assert.Equal(5, backend.OwnID);
         }
 
         [Fact]
