@@ -125,7 +125,7 @@ namespace Informatik3.Controller
             if (m.Success && msg.EndsWith("end:"+cmpString))
             {
                 int removeLength = m.Length-2;
-                msg = msg.Remove(0, @m.Length); //erase that part which was found by the regex backwards
+                msg = msg.Remove(0, m.Length); //erase that part which was found by the regex backwards
                 msg = msg.Remove(msg.Length - removeLength, removeLength);
                 if (msg.StartsWith("begin:upd"))
                 {
@@ -354,12 +354,12 @@ namespace Informatik3.Controller
                 // Check if opponent message contains valid content.
                 try
                 {
-                    int opponentIdid = Int32.Parse(msg.Substring(0, indexOfDecision).Replace("id:", ""));
+                    int opponentId = Int32.Parse(msg.Substring(0, indexOfDecision).Replace("id:", ""));
                     EDecision decision = ParseDecision(msg.Substring(indexOfDecision, indexOfPoint - indexOfDecision).Replace("decision:", ""));
                     int points = Int32.Parse(msg.Substring(indexOfPoint, indexOfTotal - indexOfPoint).Replace("points:", ""));
                     int total = Int32.Parse(msg.Substring(indexOfTotal, msg.Length - indexOfTotal).Replace("total:", ""));
 
-                    opponent = new Opponent(opponentIdid, decision, points, total);
+                    opponent = new Opponent(opponentId, decision, points, total);
                 }
                 catch (Exception opponentException)
                 {
