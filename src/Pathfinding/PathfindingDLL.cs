@@ -40,11 +40,11 @@ namespace Informatik3.Pathfinding
             }
             path = new int[walkableCells - 1];
 
-            IntPtr unma = findPath(fromIndex, toIndex, convertedCells1D, mapw, maph, path.Length);
+            IntPtr unmanagedPath = findPath(fromIndex, toIndex, convertedCells1D, mapw, maph, path.Length);
 
-            if (unma != IntPtr.Zero)
+            if (unmanagedPath != IntPtr.Zero)
             {
-                Marshal.Copy(unma, path, 0, path.Length);
+                Marshal.Copy(unmanagedPath, path, 0, path.Length);
 
                 int length = 0;
                 foreach (int x in path)
@@ -71,20 +71,20 @@ namespace Informatik3.Pathfinding
             {
                 convertedPath = null;
             }
-            freeArray(unma);
+            freeArray(unmanagedPath);
 
             return convertedPath;
         }
 
         private static IMapcell[] convert2DMapcelsTo1DMapcells(IMapcell[][] mapcells)
         {
-            int mapw = mapcells.Length;
-            int maph = mapcells[0].Length;
-            IMapcell[] cells1D = new IMapcell[mapw * maph];
+            int maph = mapcells.Length;
+            int mapw = mapcells[0].Length;
+            IMapcell[] cells1D = new IMapcell[maph * mapw];
             int counter = 0;
-            for (int i = 0; i < mapw; i++)
+            for (int i = 0; i < maph; i++)
             {
-                for (int j = 0; j < maph; j++)
+                for (int j = 0; j < mapw; j++)
                 {
                     cells1D[counter] = mapcells[i][j];
                     counter++;
