@@ -113,7 +113,6 @@ namespace Informatik3.Buffer
         /// <returns>leere der Nachrichten</returns>
         public bool IsEmpty()
         {
-            Contract.Result<bool>();
             return messages.Count == 0;
         }
 
@@ -124,7 +123,6 @@ namespace Informatik3.Buffer
         /// <returns>true/false ob der Buffer voll ist</returns>
         public bool IsFull()
         {
-            Contract.Result<bool>();
             return messages.Count == maxMsgs;
         }
 
