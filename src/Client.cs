@@ -183,11 +183,11 @@ namespace Informatik3
                 int index = players.IndexOf(new Player(backend.OwnID, 0, 0));
 
                 //get the player to go with
-                Player playerToWithPath = players[index];
+                Player playerToGoWith = players[index];
 
 
-                int xPosFrom = playerToWithPath.getXPosition();
-                int yPosFrom = playerToWithPath.getYPosition();
+                int xPosFrom = playerToGoWith.getXPosition();
+                int yPosFrom = playerToGoWith.getYPosition();
 
                 IMapcell[] path = Informatik3.Pathfinding.PathfindingDLL.FindPath(new Mapcell(xPosFrom, yPosFrom, new System.Collections.Generic.List<EMapcell>()), new Mapcell(xPosTo, yPosTo, new System.Collections.Generic.List<EMapcell>()), backend.GetMap());
 
