@@ -117,6 +117,7 @@ namespace Informatik3.Tests
                     Assert.Equal(moves[i], h.Server.ReadLine());
                     h.Server.Send(FakeServer.Wrap("upd", FakeServer.Player(7, steps[i][0], steps[i][1])));
                 }
+                h.WaitFor(() => h.Backend.GetPlayers().Single().getYPosition() == 0);
 
                 h.Ui(() => h.Client.goPathWithOwnPlayer(0, 0));
                 Assert.Equal("ask:mv:dwn", h.Server.ReadLine());
